@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace Dranetec.Runtime
+{
+	public interface IViewActivator 
+	{
+		void ActivateView(Form view);
+	}
+	
+}

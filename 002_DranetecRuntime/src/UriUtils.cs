@@ -1,0 +1,180 @@
+using System;
+
+namespace Dranetec.Runtime
+{
+    public static class UriUtils
+    {
+        public static bool IsAbsolute(string uri)
+        {
+            bool flag = false;
+            
+            // Basic absolute URI format check
+            flag = uri != null;
+            if (flag)
+            {
+                flag = uri.StartsWith("http://") || uri.StartsWith("file://");
+                if (flag)
+                {
+                    // Absolute URI format check
+                    flag = new Uri(uri).IsAbsoluteUri;
+                }
+            }
+            
+            return flag;
+        }
+
+        public static bool IsAbsolute(Uri uri)
+        {
+            return uri.IsAbsoluteUri;
+        }
+
+        public static bool IsRelative(string uri)
+        {
+            // Make sure signatures are absolute
+            bool flag = false;
+            try
+            {
+                flag = !new Uri(uri).IsAbsoluteUri;
+            }
+            catch (Exception)
+            {
+                // Ignore any kind of exception occurring with an invalid uri
+            }
+
+            return flag;
+        }
+
+        public static bool IsRelative(Uri uri)
+        {
+            return !uri.IsAbsoluteUri;
+        }
+
+        public static Uri Combine(string uri1, string uri2)
+        {
+            bool flag = (IsRelative(uri1) || IsAbsolute(uri2));
+            if (flag)
+                throw new ArgumentException("First URI must be absolute and the second one must be relative");
+
+            flag = uri1.EndsWith("/");
+            if (flag)
+                return new Uri(uri1 + uri2);
+            return new Uri(uri1 + "/" + uri2);
+        }
+
+        public static Uri Combine(Uri uri1, string uri2)
+        {
+            return Combine(uri1.ToString(), uri2);
+        }
+
+        public static string Filename(string uri)
+        {
+            // Remove fragments
+            string requestString = UrlDecode(uri);
+            int fragmentIndex = requestString.LastIndexOf('#');
+            if (fragmentIndex > -1)
+                requestString = requestString.Substring(0, fragmentIndex);
+            
+            // Remove query-strings
+            int querystringIndex = requestString.LastIndexOf('?');
+            if (querystringIndex > -1)
+                requestString = requestString.Substring(0, querystringIndex);
+
+            // Make sure terminating with a separator
+            bool flag = (requestString.LastIndexOf('.') < 0 && !requestString.EndsWith("/"));
+            if (flag)
+                requestString += '/';
+            
+            string filepath = Path(uri);
+            requestString = requestString.Substring(filepath.Length);
+
+            return requestString;
+        }
+
+        public static string Filename(Uri uri)
+        {
+            return Filename(uri.ToString());
+        }
+
+        public static string Path(string uri)
+        {
+            // Remove fragments
+            string uriString = UrlDecode(uri);
+            int fragmentIndex = uriString.LastIndexOf('#');
+            if (fragmentIndex > -1)
+                uriString = uriString.Substring(0, fragmentIndex);
+
+            // Remove queries-tring
+            int queryStringIndex = uriString.LastIndexOf('?');
+            if (queryStringIndex > -1)
+                uriString = uriString.Substring(0, queryStringIndex);
+
+            // Make sure terminating with a separator
+            bool flag = uriString.LastIndexOf('.') < 0 && !uriString.EndsWith("/");
+            if (flag)
+                uriString += '/';
+
+            // Expect request with a relative path ...
+            flag = ((uriString.LastIndexOf('.') > -1) && (uriString.IndexOf("/") < 0));
+            if (flag)
+                uriString = "";
+
+            // Extract path
+            int filePathIndex = uriString.LastIndexOf('/');
+            flag = filePathIndex > -1;
+            if (flag)
+                uriString = uriString.Substring(0, filePathIndex) + '/';
+
+            return uriString;
+        }
+
+        public static string Path(Uri uri)
+        {
+            return Path(uri.ToString());
+        }
+
+        public static string PathAndFilename(Uri uri)
+        {
+            string path = Path(uri.ToString());
+            string filename = Filename(uri.ToString());
+
+            bool flag = (path != string.Empty && filename == string.Empty);
+            if (flag)
+                return path;
+
+            flag = (path == string.Empty && filename != string.Empty);
+            if (flag)
+                return filename;
+
+            flag = (path == string.Empty && filename == string.Empty);
+            if (flag)
+                return string.Empty;
+
+            flag = path.EndsWith("/");
+            if (flag)
+                return path + filename;
+            return path + "/" + filename;
+        }
+
+        public static string UrlEncode(string uri)
+        {
+            return Uri.EscapeDataString(uri);
+        }
+
+        public static string UrlEncode(Uri uri)
+        {
+            return Uri.EscapeDataString(uri.ToString());
+        }
+
+        public static string UrlDecode(string uri)
+        {
+            return Uri.UnescapeDataString(uri);
+        }
+
+        public static string UrlDecode(Uri uri)
+        {
+            if (uri == null)
+                return "";
+            return Uri.UnescapeDataString(uri.ToString());
+        }
+    }
+}
