@@ -103,12 +103,23 @@ namespace Dranetec.Runtime
 			get { return m_ContextManagers; }
 		}
 		
-		private IViewActivator ViewActivator
+		internal IViewActivator ViewActivator
 		{
 			get { return m_ViewActivator; }
 		}
 		
 		private void Startup() 
+		{
+			Initialize();
+
+			// GO AHEAD
+			Application.Run((m_ViewActivator as Form) as Form);
+			
+			Shutdown();
+		}
+		
+		// Everything the program sets up before it runs the main form
+		internal void Initialize() 
 		{
 			XmlConfigurator.Configure(); 
 			
@@ -137,11 +148,6 @@ namespace Dranetec.Runtime
 			((m_ViewActivator as Form) as Form).Load += new EventHandler(OnMainFormLoaded);
 			
 			m_Logger.Info("Dranetec runtime successfully initialized");
-
-			// GO AHEAD
-			Application.Run((m_ViewActivator as Form) as Form);
-			
-			Shutdown();
 		}
 		
 		private void Shutdown()
@@ -251,7 +257,7 @@ namespace Dranetec.Runtime
 					{
 						m_CurrentContextManager.CurrentViewDescriptor = oldViewDescriptor;
 						m_CurrentContextManager.CurrentContext = oldContext;
-						m_CurrentContextManager.CurrentView = GetHtmlPage(new Uri("file:///" + DranetecRuntime.GetBaseDirectory() + "/errorpage.html"));
+						m_CurrentContextManager.CurrentView = GetHtmlPage(new Uri(Path.Combine(DranetecRuntime.GetBaseDirectory(), "errorpage.html")));
 					}
 				} 
 				else 

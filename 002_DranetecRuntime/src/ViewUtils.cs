@@ -206,7 +206,7 @@ namespace Dranetec.Runtime
             // Validate the view descriptor
             XmlSchema schema = XmlSchema.Read(XmlReader.Create(DranetecRuntime.GetBaseDirectory() + "/Dranetec-1.0.0.xsd"), null);
 
-            string localPath = UriUtils.PathAndFilename(localDescriptorPath).Substring(8);
+            string localPath = localDescriptorPath.LocalPath;
             XmlDocument viewDocument = new XmlDocument();
             viewDocument.XmlResolver = null;
             viewDocument.Schemas.Add(schema);
