@@ -12,13 +12,14 @@ namespace Dranetec.Tests
     /// A runtime set up as the program sets it up, with a context manager, and a fresh copy of the
     /// published stand-in application (stubs/site) to load views from
     /// </summary>
-    public abstract class RuntimeTest
+    public abstract class RuntimeTest : IDisposable
     {
         protected DranetecRuntime m_Runtime;
         protected ContextManager m_ContextManager;
         protected string m_SitePath;
         protected string m_SiteUrl;
         protected string m_ErrorMessage;
+        private Timer m_ErrorCloser;
 
         static RuntimeTest()
         {
@@ -43,9 +44,9 @@ namespace Dranetec.Tests
             m_SiteUrl = new Uri(m_SitePath + "/").ToString();
 
             // The runtime shows a failed load in a modal ErrorForm: keep its message and close it
-            Timer errorCloser = new Timer();
-            errorCloser.Interval = 100;
-            errorCloser.Tick += delegate
+            m_ErrorCloser = new Timer();
+            m_ErrorCloser.Interval = 100;
+            m_ErrorCloser.Tick += delegate
             {
                 ErrorForm errorForm = Application.OpenForms.OfType<ErrorForm>().FirstOrDefault();
                 if (errorForm != null)
@@ -54,7 +55,13 @@ namespace Dranetec.Tests
                     errorForm.Close();
                 }
             };
-            errorCloser.Start();
+            m_ErrorCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            m_ErrorCloser.Dispose();
+            Directory.Delete(m_SitePath, true);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Dranetec.Tests
 
             m_Runtime.RemoveContextManager(first);
             Assert.Same(first, m_Runtime.CurrentContextManager);
-            Assert.Equal(1, m_Runtime.ContextManagers.Count);
+            Assert.Single(m_Runtime.ContextManagers);
 
             ContextManager third = m_Runtime.CreateContextManager();
             m_Runtime.RemoveContextManager(first);

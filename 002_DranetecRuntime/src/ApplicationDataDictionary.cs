@@ -7,7 +7,7 @@ using Dranetec.Core;
 
 namespace Dranetec.Runtime
 {
-    public class ApplicationDataDictionary : Dictionary<string, IApplicationData>
+    public class ApplicationDataDictionary : Dictionary<string, IApplicationData>, IDictionary<string, IApplicationData>
     {
         private static readonly ILog m_Logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -26,7 +26,7 @@ namespace Dranetec.Runtime
 		public Uri Location
 		{
 			get { return m_Location; }
-			set { m_Location = value; } 
+			set { m_Location = value; m_Parameters.Clear(); Initialize(); } 
 		}
 		
 		public Uri Referer
