@@ -50,6 +50,11 @@ namespace Dranetec.Tests
             ContextManager third = m_Runtime.CreateContextManager();
             m_Runtime.RemoveContextManager(first);
             Assert.Same(third, m_Runtime.CurrentContextManager);
+
+            ContextManager fourth = m_Runtime.CreateContextManager();
+            m_Runtime.CurrentContextManager = third;
+            m_Runtime.RemoveContextManager(third);
+            Assert.Same(fourth, m_Runtime.CurrentContextManager);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Dranetec.Runtime
 		{
 			string queryString = null;
 			
-			string uri = UriUtils.UrlDecode(m_Location);
+			string uri = m_Location == null ? "" : m_Location.AbsoluteUri;
 			
 			if (m_Location != null)
 			{
@@ -72,10 +72,10 @@ namespace Dranetec.Runtime
 						
 						if (queryVarArray.Length == 2) 
 						{
-							string key = queryVarArray[0];
-							string value = queryVarArray[1];
+							string key = UriUtils.UrlDecode(queryVarArray[0]);
+							string value = UriUtils.UrlDecode(queryVarArray[1]);
 							
-							m_Parameters.Add(key, value);
+							m_Parameters[key] = value;
 						}
 					}
 				}

@@ -80,7 +80,7 @@ namespace Dranetec.Runtime
 				{
 					if (name == "startup") 
 					{
-						result = arg.ToLower();
+						result = arg;
 						
 						break;
 					}
@@ -185,6 +185,10 @@ namespace Dranetec.Runtime
 				if (index > m_ContextManagers.Count - 1) 
 				{
 					m_CurrentContextManager = m_ContextManagers[m_ContextManagers.Count - 1];
+				}
+				else if (contextManager == m_CurrentContextManager) 
+				{
+					m_CurrentContextManager = m_ContextManagers[index];
 				}
 			}
 		}
@@ -426,6 +430,7 @@ namespace Dranetec.Runtime
 			Type type = Assembly.Load("Dranetec.UI").GetType("Dranetec.UI.ErrorForm");
 			var view = Activator.CreateInstance(type, new object[] { args.Exception }) as Form;
 			view.ShowDialog(m_ViewActivator as Form);
+			view.Dispose();
 		}
 	}	
 }

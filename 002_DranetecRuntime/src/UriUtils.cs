@@ -34,7 +34,7 @@ namespace Dranetec.Runtime
             bool flag = false;
             try
             {
-                flag = !new Uri(uri).IsAbsoluteUri;
+                flag = !new Uri(uri, UriKind.RelativeOrAbsolute).IsAbsoluteUri;
             }
             catch (Exception)
             {

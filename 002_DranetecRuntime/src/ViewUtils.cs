@@ -204,7 +204,11 @@ namespace Dranetec.Runtime
             ViewDescriptor viewDescriptor = null;
 
             // Validate the view descriptor
-            XmlSchema schema = XmlSchema.Read(XmlReader.Create(DranetecRuntime.GetBaseDirectory() + "/Dranetec-1.0.0.xsd"), null);
+            XmlSchema schema = null;
+            using (XmlReader schemaReader = XmlReader.Create(DranetecRuntime.GetBaseDirectory() + "/Dranetec-1.0.0.xsd"))
+            {
+                schema = XmlSchema.Read(schemaReader, null);
+            }
 
             string localPath = localDescriptorPath.LocalPath;
             XmlDocument viewDocument = new XmlDocument();
