@@ -34,7 +34,6 @@ namespace Dranetec.Runtime
 		private IList<ContextManager> m_ContextManagers;
 		
 		public DranetecRuntime() 
-			: base()
 		{
 			m_IsShuttingDown = false;
 			
@@ -113,7 +112,7 @@ namespace Dranetec.Runtime
 			Initialize();
 
 			// GO AHEAD
-			Application.Run((m_ViewActivator as Form) as Form);
+			Application.Run(m_ViewActivator as Form);
 			
 			Shutdown();
 		}
@@ -145,7 +144,7 @@ namespace Dranetec.Runtime
 			Type type = Assembly.Load("Dranetec.UI").GetType("Dranetec.UI.MainForm");
 			
 			m_ViewActivator = Activator.CreateInstance(type) as IViewActivator;
-			((m_ViewActivator as Form) as Form).Load += new EventHandler(OnMainFormLoaded);
+			(m_ViewActivator as Form).Load += new EventHandler(OnMainFormLoaded);
 			
 			m_Logger.Info("Dranetec runtime successfully initialized");
 		}
