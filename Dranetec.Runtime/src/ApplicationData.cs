@@ -15,8 +15,7 @@ namespace Dranetec.Runtime
 
         private void CheckIfFileExists()
         {
-            bool flag = !File.Exists(m_DataFilename);
-            if (flag)
+            if (!File.Exists(m_DataFilename))
             {
                 FileStream fileStream = null;
                 try
@@ -25,8 +24,7 @@ namespace Dranetec.Runtime
                 }
                 finally
                 {
-                    flag = fileStream != null;
-                    if (flag)
+                    if (fileStream != null)
                         fileStream.Close();
                 }
             }

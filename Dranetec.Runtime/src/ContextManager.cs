@@ -88,8 +88,7 @@ namespace Dranetec.Runtime
         {
             ApplicationContext applicationContext = null;
 
-            bool flag = m_ApplicationContexts.ContainsKey(contextName);
-            if (flag)
+            if (m_ApplicationContexts.ContainsKey(contextName))
                 applicationContext = m_ApplicationContexts[contextName] as ApplicationContext;
 
             return applicationContext;

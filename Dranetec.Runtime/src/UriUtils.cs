@@ -6,21 +6,19 @@ namespace Dranetec.Runtime
     {
         public static bool IsAbsolute(string uri)
         {
-            bool flag = false;
+            bool isAbsolute = false;
             
             // Basic absolute URI format check
-            flag = uri != null;
-            if (flag)
+            if (uri != null)
             {
-                flag = uri.StartsWith("http://") || uri.StartsWith("file://");
-                if (flag)
+                if (uri.StartsWith("http://") || uri.StartsWith("file://"))
                 {
                     // Absolute URI format check
-                    flag = new Uri(uri).IsAbsoluteUri;
+                    isAbsolute = new Uri(uri).IsAbsoluteUri;
                 }
             }
             
-            return flag;
+            return isAbsolute;
         }
 
         public static bool IsAbsolute(Uri uri)
@@ -31,17 +29,17 @@ namespace Dranetec.Runtime
         public static bool IsRelative(string uri)
         {
             // Make sure signatures are absolute
-            bool flag = false;
+            bool isRelative = false;
             try
             {
-                flag = !new Uri(uri, UriKind.RelativeOrAbsolute).IsAbsoluteUri;
+                isRelative = !new Uri(uri, UriKind.RelativeOrAbsolute).IsAbsoluteUri;
             }
             catch (Exception)
             {
                 // Ignore any kind of exception occurring with an invalid uri
             }
 
-            return flag;
+            return isRelative;
         }
 
         public static bool IsRelative(Uri uri)
@@ -51,12 +49,10 @@ namespace Dranetec.Runtime
 
         public static Uri Combine(string uri1, string uri2)
         {
-            bool flag = (IsRelative(uri1) || IsAbsolute(uri2));
-            if (flag)
+            if (IsRelative(uri1) || IsAbsolute(uri2))
                 throw new ArgumentException("First URI must be absolute and the second one must be relative");
 
-            flag = uri1.EndsWith("/");
-            if (flag)
+            if (uri1.EndsWith("/"))
                 return new Uri(uri1 + uri2);
             return new Uri(uri1 + "/" + uri2);
         }
@@ -80,8 +76,7 @@ namespace Dranetec.Runtime
                 requestString = requestString.Substring(0, querystringIndex);
 
             // Make sure terminating with a separator
-            bool flag = (requestString.LastIndexOf('.') < 0 && !requestString.EndsWith("/"));
-            if (flag)
+            if (requestString.LastIndexOf('.') < 0 && !requestString.EndsWith("/"))
                 requestString += '/';
             
             string filepath = Path(uri);
@@ -109,19 +104,16 @@ namespace Dranetec.Runtime
                 uriString = uriString.Substring(0, queryStringIndex);
 
             // Make sure terminating with a separator
-            bool flag = uriString.LastIndexOf('.') < 0 && !uriString.EndsWith("/");
-            if (flag)
+            if (uriString.LastIndexOf('.') < 0 && !uriString.EndsWith("/"))
                 uriString += '/';
 
             // Expect request with a relative path ...
-            flag = ((uriString.LastIndexOf('.') > -1) && (uriString.IndexOf("/") < 0));
-            if (flag)
+            if ((uriString.LastIndexOf('.') > -1) && (uriString.IndexOf("/") < 0))
                 uriString = "";
 
             // Extract path
             int filePathIndex = uriString.LastIndexOf('/');
-            flag = filePathIndex > -1;
-            if (flag)
+            if (filePathIndex > -1)
                 uriString = uriString.Substring(0, filePathIndex) + '/';
 
             return uriString;
@@ -137,20 +129,16 @@ namespace Dranetec.Runtime
             string path = Path(uri.ToString());
             string filename = Filename(uri.ToString());
 
-            bool flag = (path != string.Empty && filename == string.Empty);
-            if (flag)
+            if (path != string.Empty && filename == string.Empty)
                 return path;
 
-            flag = (path == string.Empty && filename != string.Empty);
-            if (flag)
+            if (path == string.Empty && filename != string.Empty)
                 return filename;
 
-            flag = (path == string.Empty && filename == string.Empty);
-            if (flag)
+            if (path == string.Empty && filename == string.Empty)
                 return string.Empty;
 
-            flag = path.EndsWith("/");
-            if (flag)
+            if (path.EndsWith("/"))
                 return path + filename;
             return path + "/" + filename;
         }

@@ -42,11 +42,9 @@ namespace Dranetec.Runtime
                 viewDescriptor = ParseViewDescriptor(remoteUri, localUri);
 
                 // Once the view-descriptor parsed, check if it already exists in a newest version locally
-                string parentUri = DranetecRuntime.GetCacheDirectory();
-                Uri cachedUri = UriUtils.Combine(parentUri, UriUtils.Filename(uri) + "@" + authority + "." + viewDescriptor.Version);
+                Uri cachedUri = UriUtils.Combine(DranetecRuntime.GetCacheDirectory(), UriUtils.Filename(uri) + "@" + authority + "." + viewDescriptor.Version);
 
-                bool flag = File.Exists(cachedUri.LocalPath);
-                if (!flag)
+                if (!File.Exists(cachedUri.LocalPath))
                 {
                     File.Move(localUri.LocalPath, cachedUri.LocalPath);
                     m_Logger.Debug("A more recent view-descriptor has been found on server with version=" + viewDescriptor.Version);
@@ -69,16 +67,14 @@ namespace Dranetec.Runtime
                 foreach (string cacheFile in cachedFiles)
                 {
                     DateTime fileLastWrite = File.GetCreationTime(cacheFile);
-                    bool flag = recentLocalPath == null || (fileLastWrite.CompareTo(recentCreationTime) > 0);
-                    if (flag)
+                    if (recentLocalPath == null || (fileLastWrite.CompareTo(recentCreationTime) > 0))
                     {
                         recentLocalPath = cacheFile;
                         recentCreationTime = fileLastWrite;
                     }
                 }
 
-                bool flag2 = recentLocalPath != null;
-                if (!flag2)
+                if (recentLocalPath == null)
                     throw new InvalidViewException("Unable to load the view-descriptor located in '" + uri.ToString() + "' " + e.ToString());
 
                 viewDescriptor = ParseViewDescriptor(remoteUri, new Uri(recentLocalPath));
@@ -112,8 +108,7 @@ namespace Dranetec.Runtime
                 Uri dependencyUri = UriUtils.Combine(UriUtils.Path(viewDescriptor.RemoteUri.ToString()), UriUtils.Filename(remoteUri));
                 Uri localUri = UriUtils.Combine(DranetecRuntime.GetCacheDirectory(), UriUtils.Filename(remoteUri) + "@" + viewDescriptor.Authority + "." + viewDescriptor.Version);
 
-                bool flag = File.Exists(localUri.LocalPath);
-                if (!flag)
+                if (!File.Exists(localUri.LocalPath))
                 {
                     try
                     {
@@ -123,8 +118,7 @@ namespace Dranetec.Runtime
                     }
                     catch (Exception)
                     {
-                        flag = !remoteUri.EndsWith(".dll"); // Ignore EOR dependencies
-                        if (!flag)
+                        if (remoteUri.EndsWith(".dll")) // Ignore EOR dependencies
                             m_Logger.Debug("Unable to find dependency " + remoteUri + " on the server");
                     }
                 }
@@ -136,11 +130,9 @@ namespace Dranetec.Runtime
                 Uri assemblyUri = UriUtils.Combine(UriUtils.Path(viewDescriptor.RemoteUri.ToString()), UriUtils.Filename(remoteUri));
                 Uri localUri = UriUtils.Combine(DranetecRuntime.GetCacheDirectory(), UriUtils.Filename(remoteUri) + "@" + viewDescriptor.Authority + "." + viewDescriptor.Version);
 
-                bool flag = applicationContext.Assemblies.ContainsKey(remoteUri);
-                if (!flag)
+                if (!applicationContext.Assemblies.ContainsKey(remoteUri))
                 {
-                    flag = File.Exists(localUri.LocalPath);
-                    if (!flag)
+                    if (!File.Exists(localUri.LocalPath))
                     {
                         try
                         {
@@ -149,14 +141,12 @@ namespace Dranetec.Runtime
                         }
                         catch (Exception)
                         {
-                            flag = !remoteUri.EndsWith(".dll"); // Ignore EOR dependencies
-                            if (!flag)
+                            if (remoteUri.EndsWith(".dll")) // Ignore EOR dependencies
                                 m_Logger.Debug("Unable to find assembly " + remoteUri + " on the server");
                         }
                     }
 
-                    flag = File.Exists(localUri.LocalPath);
-                    if (flag)
+                    if (File.Exists(localUri.LocalPath))
                     {
                         Assembly assembly = LoadAssembly(localUri.LocalPath);
                         applicationContext.Assemblies.Add(remoteUri, assembly);
@@ -172,13 +162,11 @@ namespace Dranetec.Runtime
 
             // Retrieve and instantiate the View
             string viewDllFilename = viewDescriptor.AssemblyName + ".dll";
-            bool flag = applicationContext.Assemblies.ContainsKey(viewDllFilename);
-            if (flag)
+            if (applicationContext.Assemblies.ContainsKey(viewDllFilename))
                 viewAssembly = applicationContext.Assemblies[viewDllFilename];
 
             string viewExeFilename = viewDescriptor.AssemblyName + ".exe";
-            flag = (viewAssembly == null) && applicationContext.Assemblies.ContainsKey(viewExeFilename);
-            if (flag)
+            if ((viewAssembly == null) && applicationContext.Assemblies.ContainsKey(viewExeFilename))
                 viewAssembly = applicationContext.Assemblies[viewExeFilename];
 
             return viewAssembly;
