@@ -96,7 +96,7 @@ namespace Dranetec.Runtime
 
         private ApplicationContext CreateRootContext()
         {
-            ApplicationContext applicationContext = new ApplicationContext(this, "root@localhost");
+            ApplicationContext applicationContext = new ApplicationContext(this, AppConstants.ROOT_CONTEXT);
             m_ApplicationContexts.Add(applicationContext.Name, applicationContext);
             m_Logger.Debug("Application context " + applicationContext.Name + " created");
 
@@ -172,7 +172,7 @@ namespace Dranetec.Runtime
         public void GoHome()
         {
             // Display the startup page
-            Navigate(DranetecRuntime.GetAppSetting("startup"));
+            Navigate(DranetecRuntime.GetAppSetting(AppConstants.STARTUP_URL_PARAM));
         }
 
         public void GoBack()

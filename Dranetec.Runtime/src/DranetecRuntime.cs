@@ -60,7 +60,7 @@ namespace Dranetec.Runtime
 		{
 			string result = ConfigurationSettings.AppSettings[name];
 			
-			if (name == "startup" && result == null) result = "http://www.browser-home.example";
+			if (name == AppConstants.STARTUP_URL_PARAM && result == null) result = "http://www.browser-home.example";
 			
 			for (int i = 1; i < m_CommandLineArgs.Length; i ++)
 			{
@@ -77,7 +77,7 @@ namespace Dranetec.Runtime
 				} 
 				else 
 				{
-					if (name == "startup") 
+					if (name == AppConstants.STARTUP_URL_PARAM) 
 					{
 						result = arg;
 						

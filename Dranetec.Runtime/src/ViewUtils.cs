@@ -193,7 +193,7 @@ namespace Dranetec.Runtime
 
             // Validate the view descriptor
             XmlSchema schema = null;
-            using (XmlReader schemaReader = XmlReader.Create(DranetecRuntime.GetBaseDirectory() + "/Dranetec-1.0.0.xsd"))
+            using (XmlReader schemaReader = XmlReader.Create(DranetecRuntime.GetBaseDirectory() + "/" + AppConstants.VIEW_DESCRIPTOR_XSD))
             {
                 schema = XmlSchema.Read(schemaReader, null);
             }
