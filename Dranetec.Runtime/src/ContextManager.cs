@@ -23,9 +23,9 @@ namespace Dranetec.Runtime
         private DranetecRuntime m_DranetecRuntime;
         private IDictionary<string, IApplicationContext> m_ApplicationContexts;
 
-        public ContextManager(DranetecRuntime dranetecManager)
+        public ContextManager(DranetecRuntime dranetecRuntime)
         {
-            m_DranetecRuntime = dranetecManager;
+            m_DranetecRuntime = dranetecRuntime;
             m_UriHistory = new List<Uri>();
             m_UriForwards = new Stack<Uri>();
             m_UriBackwards = new Stack<Uri>();

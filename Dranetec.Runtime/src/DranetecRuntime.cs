@@ -230,7 +230,7 @@ namespace Dranetec.Runtime
 				// Get absolute uri
 				Uri dranetecUri = GetAbsoluteUri(uri);
 
-				Uri htmlUri = m_CurrentContextManager.ApplicationRequest.Referer;
+				Uri referer = m_CurrentContextManager.ApplicationRequest.Referer;
 						
 				// Is a dranetec request
 				if (ViewUtils.IsDranetecDescriptor(dranetecUri)) 
@@ -272,7 +272,7 @@ namespace Dranetec.Runtime
 				NotifyViewUnload(oldView);
 				
 				// Defines
-				m_CurrentContextManager.CurrentContext.Request.Referer = htmlUri;
+				m_CurrentContextManager.CurrentContext.Request.Referer = referer;
 				m_CurrentContextManager.CurrentContext.Request.Location = dranetecUri;
 				
 				NotifyViewLoad(m_CurrentContextManager.CurrentView);

@@ -66,11 +66,11 @@ namespace Dranetec.Runtime
 
                 foreach (string cacheFile in cachedFiles)
                 {
-                    DateTime fileLastWrite = File.GetCreationTime(cacheFile);
-                    if (recentLocalPath == null || (fileLastWrite.CompareTo(recentCreationTime) > 0))
+                    DateTime fileCreationTime = File.GetCreationTime(cacheFile);
+                    if (recentLocalPath == null || (fileCreationTime.CompareTo(recentCreationTime) > 0))
                     {
                         recentLocalPath = cacheFile;
-                        recentCreationTime = fileLastWrite;
+                        recentCreationTime = fileCreationTime;
                     }
                 }
 
