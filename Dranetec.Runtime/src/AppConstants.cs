@@ -1,11 +1,3 @@
-using System.Net.NetworkInformation;
-using System.Resources;
-using System.Security.Cryptography;
-using System.Windows.Forms;
-
-using log4net;
-using Dranetec.Core;
-
 namespace Dranetec.Runtime
 {
 	public static class AppConstants

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using System.Reflection;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 
